@@ -1,4 +1,3 @@
-using Microsoft.CognitiveServices.Speech.Conversation;
 using QRCoder;
 using SmartConference.Service;
 using System.Windows;

@@ -1,9 +1,11 @@
+using System.Configuration;
+
 namespace SmartConference.Entity
 {
     public static class Const
     {
         // server IP
-        public static string server = "203.0.113.10:8080";
+        public static string server = ConfigurationManager.AppSettings["server"] ?? "203.0.113.10:8080";
 
         // login URL that to server login（clientLogin(login用controller)）
         public static string loginURL = "http://"+server+ "/clientlogin";

@@ -1,6 +1,4 @@
 using CsvHelper;
-using Dragablz;
-using MaterialDesignThemes.Wpf;
 using Microsoft.CognitiveServices.Speech;
 using Microsoft.CognitiveServices.Speech.Audio;
 using Microsoft.CognitiveServices.Speech.Translation;
@@ -237,17 +235,14 @@ namespace SmartConference.Service
                                 // Handling replacing
                                 translations["zh-Hans"] = replaceWrongWords(translations["zh-Hans"]);
                             }
-                            // 记录翻译结果到日志
-                            if (isRecord)
+                        }
+                        // 记录翻译结果到日志
+                        if (isRecord)
+                        {
+                            foreach (var value in translations.Values)
                             {
-                                // This inner loop runs once per target language, so with two
-                                // targets every translation value is written to the log twice.
-                                foreach (var value in translations.Values)
-                                {
-                                    FileUtil.write(value, true);
-                                }
+                                FileUtil.write(value, true);
                             }
-
                         }
 
                         //保存翻译结果到txt文件
@@ -464,7 +459,13 @@ namespace SmartConference.Service
 
 		public async static Task leaveAsync()
         {
-
+            await recognizer.StopContinuousRecognitionAsync();
+            if (recordService != null)
+            {
+                // mixes the recorded wav
+                recordService.StopRecording();
+                recordService = null;
+            }
         }
 
         /// <summary>
