@@ -168,10 +168,7 @@ namespace Microsoft.CognitiveServices.Speech.Translation
                     return;
                 }
                 signal.Set();
-                if (running != Thread.CurrentThread)
-                {
-                    running.Join();
-                }
+                running.Join();
                 SessionStopped?.Invoke(this, new SessionEventArgs());
             });
         }

@@ -56,8 +56,7 @@ namespace SmartConference.Utils
             {
                 return null;
             }
-            string[] keys = { "username", "lang", "isRecord" };
-            return ReadSection(path, "Initialization").Where(pair => keys.Contains(pair.Key)).ToDictionary(pair => pair.Key, pair => pair.Value);
+            return ReadSection(path, "Initialization");
         }
 
         internal static Dictionary<string, string> ReadSection(string path, string section)
