@@ -123,7 +123,8 @@ namespace SmartConference
             meetingLangs = new List<ComboBoxItem> { source }.Concat(targets.Where(item => item.Value != source.Value)).ToList();
             startSubtitle();
             but_url.IsEnabled = true;
-            _ = MeetingService.StartSpeechAsync(new List<string> { source.Value }, meetingLangs.Select(item => item.Value).ToArray(), subtitle, this, username, loginResult, isRecord, ((ComboBoxItem)dataSource.SelectedItem).Value);
+            MeetingService.StartSpeechAsync(new List<string> { source.Value }, meetingLangs.Select(item => item.Value).ToArray(), subtitle, this, username, loginResult, isRecord, ((ComboBoxItem)dataSource.SelectedItem).Value)
+                .ContinueWith(t => MessageBox.Show(t.Exception.InnerException.Message), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void create(object sender, RoutedEventArgs e)

@@ -76,31 +76,41 @@ namespace SmartConference
 
             generating = true;
             this.Show();
-            // The window is disabled during the call so the language cannot change under it; an
-            // exception from the service skips re-enabling and leaves generating set.
+            // The window is disabled during the call so the language cannot change under it; it is
+            // enabled again however the call ends.
             this.IsEnabled = false;
             // 创建并显示等待窗体
             Loading Loading_win = new Loading();
             Loading_win.Show();
-            // 生成会议纪要
-            string meeting = getMeetingFile(selectedItem.Value);
-            string minute;
-            // A non-empty transcript file produces fresh minutes; otherwise the text already shown
-            // is sent back to be redone in the chosen language.
-            if (meeting != "")
+            try
             {
-                minute = await gpt.getMeetingMinute(meeting, selectedItem.Text);
+                // 生成会议纪要
+                string meeting = getMeetingFile(selectedItem.Value);
+                string minute;
+                // A non-empty transcript file produces fresh minutes; otherwise the text already shown
+                // is sent back to be redone in the chosen language.
+                if (meeting != "")
+                {
+                    minute = await gpt.getMeetingMinute(meeting, selectedItem.Text);
+                }
+                else
+                {
+                    minute = await gpt.reGetMeetingMinute(minuteeText.Text, selectedItem.Text);
+                    
+                }
+                minuteeText.Text = minute;
             }
-            else
+            catch (Exception ex)
             {
-                minute = await gpt.reGetMeetingMinute(minuteeText.Text, selectedItem.Text);
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                Loading_win.Close();
+                this.IsEnabled = true;
                 
+                generating = false;
             }
-            minuteeText.Text = minute;
-            Loading_win.Close();
-            this.IsEnabled = true;
-            
-            generating = false;
         }
         
 

@@ -73,6 +73,10 @@ namespace Microsoft.CognitiveServices.Speech.Audio
         public void Write(byte[] dataBuffer, int size)
         {
         }
+
+        public void Close()
+        {
+        }
     }
 }
 

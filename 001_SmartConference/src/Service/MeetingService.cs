@@ -131,7 +131,8 @@ namespace SmartConference.Service
             var languageModelList = loginResult.data.languageModelList;
             // Every source language is matched against the account's language models; a language
             // with no matching model adds no entry, and one with several matches adds one entry
-            // per match. A model with an endpointId selects that custom endpoint.
+            // per match. A model with an endpointId selects that custom endpoint. When nothing
+            // matches, the source languages are detected with the base models.
             foreach (var fromModel in fromlang)
             {
                 foreach (var languageModel in languageModelList)
@@ -151,6 +152,10 @@ namespace SmartConference.Service
                 }
 
             }
+            if (autoDetectSourceLanguageConfig.Count == 0)
+            {
+                autoDetectSourceLanguageConfig.AddRange(fromlang.Select(fromModel => SourceLanguageConfig.FromLanguage(fromModel)));
+            }
             var autoDetectSourceLanguageConfigArray = autoDetectSourceLanguageConfig.ToArray();
             AutoDetectSourceLanguageConfig autoConfig = null;
             try
@@ -166,8 +171,8 @@ namespace SmartConference.Service
             }
 
             // The recognizer is disposed when this using block ends, and the block only ends when
-            // completionSource completes; nothing shown ever sets a result on it, so the
-            // recognizer and its event handlers stay alive for the session.
+            // completionSource completes: once the session has stopped and either a reconnect has
+            // started a new recognizer or none is wanted. The captures and the push stream go with it.
             using (recognizer = new TranslationRecognizer(config, autoConfig, audioConfig))
             {
                 var completionSource = new TaskCompletionSource<bool>();
@@ -353,8 +358,8 @@ namespace SmartConference.Service
                 {
                     MeetingService.subtitle.showDisConnectLabel();
                     // Stopping is started but not awaited; the reconnect loop below runs right
-                    // away and does not depend on the stop having finished.
-                    recognizer.StopContinuousRecognitionAsync();
+                    // away and only releases this recognizer once the stop has finished.
+                    var stopping = recognizer.StopContinuousRecognitionAsync();
                     var excuteflag = true;
                     Thread thread = new Thread(() =>
                     {
@@ -369,12 +374,13 @@ namespace SmartConference.Service
                                 {
                                     // The reconnect calls StartSpeechAsync again without awaiting
                                     // it, so a new recognizer and a new set of handlers are
-                                    // created on this background thread while the earlier call
-                                    // stays suspended on its own completion task.
+                                    // created on this background thread; the earlier set is
+                                    // released below.
                                     StartSpeechAsync(fromlang, tolangs, subtitle, metWindow, loginName, loginResult, isRecord, dataSource);
                                 }
                                 MeetingService.subtitle.showConnectLabel();
                                 excuteflag = false;
+                                stopping.ContinueWith(t => completionSource.TrySetResult(true));
                             }
                             else
                             {
@@ -386,6 +392,9 @@ namespace SmartConference.Service
                 };
                 // Waits for completion. Use Task.WaitAny to keep the task rooted.
                 await completionSource.Task.ConfigureAwait(false);
+                capture?.Dispose();
+                waveIn?.Dispose();
+                pushStream?.Close();
             }//end using
         }
 
@@ -573,7 +582,7 @@ namespace SmartConference.Service
                 using (HttpClient client = new HttpClient(handler))
                 {
                     HttpResponseMessage httpResponseMessage = client.PostAsync(txt2audioURL, content).Result;
-                    _ = httpResponseMessage.Content.ReadAsStringAsync().Result;
+                    result = httpResponseMessage.Content.ReadAsStringAsync().Result;
                 }
             }
             catch (Exception)
@@ -699,18 +708,35 @@ namespace SmartConference.Service
                 }
 
                 // The timer runs on the dispatcher of the calling thread, so it must be started
-                // from the UI thread for Tick to fire; it polls every participant's files once a
-                // second and is never stopped here.
+                // from the UI thread for Tick to fire; a second after each poll of every
+                // participant's files, which runs on the thread pool, it polls again, and it is
+                // never stopped here.
                 DispatcherTimer timer = new DispatcherTimer(DispatcherPriority.Render, Dispatcher.CurrentDispatcher);
                 // 设置运行间隔为1秒
                 timer.Interval = TimeSpan.FromSeconds(1);
                 // 为每次间隔时间执行的操作绑定事件处理器
-                timer.Tick += (ts, te) =>
+                timer.Tick += async (ts, te) =>
                 {
                     List<Dictionary<string, string>> transMsgLs = new List<Dictionary<string, string>>();
 
                     #region ossFile
-                    GetConvTranscribe(conversationId, fromlang);
+                    timer.Stop();
+                    try
+                    {
+                        await Task.Run(() =>
+                        {
+                            // one poll at a time, as on the UI thread
+                            lock (messagePool)
+                            {
+                                GetConvTranscribe(conversationId, fromlang);
+                            }
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Console.WriteLine(ex.ToString());
+                    }
+                    timer.Start();
                     #endregion
                 };
                 // 启动计时器
@@ -806,7 +832,7 @@ namespace SmartConference.Service
                     recognizer.SessionStopped += (s, e) =>
                     {
                         MeetingService.subtitle.showDisConnectLabel();
-                        recognizer.StopContinuousRecognitionAsync();
+                        var stopping = recognizer.StopContinuousRecognitionAsync();
                         var excuteflag = true;
                         Thread thread = new Thread(() =>
                         {
@@ -823,6 +849,8 @@ namespace SmartConference.Service
                                     }
                                     MeetingService.subtitle.showConnectLabel();
                                     excuteflag = false;
+                                    // the stopped recognizer is released once a new one has taken its place
+                                    stopping.ContinueWith(t => completionSource.TrySetResult(true));
                                 }
                                 else
                                 {
@@ -838,7 +866,7 @@ namespace SmartConference.Service
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine(ex.ToString());
+                MessageBox.Show(ex.ToString());
             }
         }
         #endregion
@@ -867,7 +895,8 @@ namespace SmartConference.Service
             }
             return lsToLangs;
         }
-        private static List<string> messagePool = new List<string>();
+        // the last final line shown of each participant
+        private static Dictionary<string, string> messagePool = new Dictionary<string, string>();
         public static List<Dictionary<string, string>> GetConvTranscribe(string convId, string mylang)
         {
             // Only the part before the first '-' is kept, for example "en-US" becomes "en". Lines
@@ -913,7 +942,7 @@ namespace SmartConference.Service
                             foreach (var line in linesing)
                             {
                                 // 解析每一行，提取语种和翻译内容部分
-                                var parts = line.Split(':');
+                                var parts = line.Split(new[] { ':' }, 2);
                                 if (parts.Length == 2)
                                 {
                                     var lang = parts[0].Trim();
@@ -933,7 +962,7 @@ namespace SmartConference.Service
                             if (dic == null)
                             {
                                 // 解析每一行，提取语种和翻译内容部分
-                                var parts = linesing[0].Split(':');
+                                var parts = linesing[0].Split(new[] { ':' }, 2);
                                 if (parts.Length == 2)
                                 {
                                     var lang = parts[0].Trim();
@@ -972,7 +1001,7 @@ namespace SmartConference.Service
                             foreach (var line in linesed)
                             {
                                 // 解析每一行，提取语种和翻译内容部分
-                                var parts = line.Split(':');
+                                var parts = line.Split(new[] { ':' }, 2);
                                 if (parts.Length == 2)
                                 {
                                     var lang = parts[0].Trim();
@@ -989,12 +1018,11 @@ namespace SmartConference.Service
                             }
 
                         }
-                        // Final lines are shown only once per distinct content text across all
-                        // participants, so two people saying the same thing see the second one
-                        // dropped. The pool is never cleared.
-                        if (dic != null && dic.Count > 0 && !messagePool.Contains(dic["content"]))
+                        // A participant's final line stays in their file until the next one, so it is
+                        // shown only when it differs from the last one shown of them.
+                        if (dic != null && dic.Count > 0 && !(messagePool.TryGetValue(pUsername, out string shown) && shown == dic["content"]))
                         {
-                            messagePool.Add(dic["content"]);
+                            messagePool[pUsername] = dic["content"];
                             transMsglsEd.Add(dic);
                         }
                         if (transMsglsEd != null && transMsglsEd.Count > 0)

@@ -14,6 +14,8 @@ namespace SmartConference.Service
 
         WaveFileWriter writerForMic;
         WaveFileWriter writerForSpeaker;
+        // held while a buffer is written, and while the writers are closed
+        private readonly object writing = new object();
         string audioFile = "";
 
         string dateTime;
@@ -67,8 +69,14 @@ namespace SmartConference.Service
         {
             waveIn.StopRecording();
             capture.StopRecording();
-            writerForMic.Dispose();
-            writerForSpeaker.Dispose();
+            // a buffer being written finishes first; one that comes after is dropped
+            lock (writing)
+            {
+                writerForMic.Dispose();
+                writerForSpeaker.Dispose();
+                writerForMic = null;
+                writerForSpeaker = null;
+            }
             waveIn.Dispose();
             capture.Dispose();
             this.AudioMixing();
@@ -83,7 +91,10 @@ namespace SmartConference.Service
         {
             if(0 != e.BytesRecorded)
             {
-                writerForMic.Write(e.Buffer, 0, e.BytesRecorded);
+                lock (writing)
+                {
+                    writerForMic?.Write(e.Buffer, 0, e.BytesRecorded);
+                }
             }
         }
 
@@ -91,7 +102,10 @@ namespace SmartConference.Service
         {
             if (0 != e.BytesRecorded)
             {
-                writerForSpeaker.Write(e.Buffer, 0, e.BytesRecorded);
+                lock (writing)
+                {
+                    writerForSpeaker?.Write(e.Buffer, 0, e.BytesRecorded);
+                }
             }            
         }
 
