@@ -292,20 +292,19 @@ namespace SmartConference.Service
 
 
                         //展示翻译结果到字幕区域
-                        bool isFinal = false;
+                        bool isPartial = false;
                         string lang = LangConfig.ConvertRegionWritelog(fromlang[0]);
                         Dictionary<string, string> srcLangDic = new Dictionary<string, string>();
                         srcLangDic.Add(lang, translations[lang]);
                         // With more than one translation both languages are shown; otherwise only
-                        // the first source language is shown. isFinal is false here and true for
-                        // partial results, which is the reverse of what the name suggests.
+                        // the first source language is shown.
                         if (translations.Count > 1)
                         {
-                            MeetingService.subtitle.displayBilingualSubtitles(translations, isFinal);
+                            MeetingService.subtitle.displayBilingualSubtitles(translations, isPartial);
                         }
                         else
                         {
-                            MeetingService.subtitle.dynamicDisplaySubtitlesForSpeech(srcLangDic, isFinal);
+                            MeetingService.subtitle.dynamicDisplaySubtitlesForSpeech(srcLangDic, isPartial);
                         }
                     }
                 };
@@ -339,10 +338,10 @@ namespace SmartConference.Service
                         recognizingCount = 0;
                     }
                     //////////字幕显示//////////
-                    var isFinal = true;
+                    var isPartial = true;
                     if (dic.Count > 1)
                     {
-                        MeetingService.subtitle.displayBilingualSubtitles(dic, isFinal);
+                        MeetingService.subtitle.displayBilingualSubtitles(dic, isPartial);
                     }
                     else
                     {
@@ -351,7 +350,7 @@ namespace SmartConference.Service
                         var toLang = LangConfig.ConvertRegionWritelog(tolangs[0]);
                         Dictionary<string, string> srcLangDic = new Dictionary<string, string>();
                         srcLangDic.Add(toLang, dic[toLang]);
-                        MeetingService.subtitle.dynamicDisplaySubtitlesForSpeech(srcLangDic, isFinal);
+                        MeetingService.subtitle.dynamicDisplaySubtitlesForSpeech(srcLangDic, isPartial);
                     }
                 };
                 recognizer.SessionStopped += (s, e) =>
@@ -778,13 +777,13 @@ namespace SmartConference.Service
                             FileUtil.WriteToFile(fromlang, translations[natLang]);
 
                             List<Dictionary<string, string>> transMsgLs = new List<Dictionary<string, string>>();
-                            bool isFinal = false;
+                            bool isPartial = false;
                             Dictionary<string, string> dic = new Dictionary<string, string>();
                             dic.Add("name", username);
                             dic.Add("transMsg", null);
                             dic.Add("content", translations[natLang]);
                             transMsgLs.Add(dic);
-                            MeetingService.subtitle.dynamicDisplaySubtitles(username, transMsgLs, isFinal);
+                            MeetingService.subtitle.dynamicDisplaySubtitles(username, transMsgLs, isPartial);
                         }
                     };
 
@@ -824,8 +823,8 @@ namespace SmartConference.Service
                             transMsgDic.Add("content", dic[natLang]);
                             transMsgLs.Add(transMsgDic);
                             //////////说话转文字字幕显示//////////
-                            var isFinal = true;
-                            MeetingService.subtitle.dynamicDisplaySubtitles(username, transMsgLs, isFinal);
+                            var isPartial = true;
+                            MeetingService.subtitle.dynamicDisplaySubtitles(username, transMsgLs, isPartial);
                             recognizingCount = 0;
                         }
                     };

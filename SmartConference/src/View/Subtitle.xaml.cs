@@ -10,8 +10,8 @@ namespace SmartConference.View
 {
     /// <summary>
     /// Live subtitles, a panel per language. MeetingService calls in from the recognizer's
-    /// threads, so the display goes through the Dispatcher. isFinal is as every caller passes it:
-    /// true for a partial result that the next one replaces, false for a final line that stays.
+    /// threads, so the display goes through the Dispatcher. isPartial is true for a partial result
+    /// that the next one replaces, false for a final line that stays.
     /// </summary>
     public partial class Subtitle : Window
     {
@@ -48,9 +48,9 @@ namespace SmartConference.View
                 Children.Add(partialText);
             }
 
-            internal void show(string name, string text, bool isFinal)
+            internal void show(string name, string text, bool isPartial)
             {
-                if (isFinal)
+                if (isPartial)
                 {
                     partials[name] = text;
                 }
@@ -86,7 +86,7 @@ namespace SmartConference.View
         /// <summary>
         /// Each panel shows its language's text, keyed by translation code.
         /// </summary>
-        public void displayBilingualSubtitles(Dictionary<string, string> translations, bool isFinal)
+        public void displayBilingualSubtitles(Dictionary<string, string> translations, bool isPartial)
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -94,27 +94,27 @@ namespace SmartConference.View
                 {
                     if (translations.TryGetValue(LangConfig.ConvertRegionWritelog(panel.lang), out string text))
                     {
-                        panel.show("", text, isFinal);
+                        panel.show("", text, isPartial);
                     }
                 }
             }));
         }
 
-        public void dynamicDisplaySubtitlesForSpeech(Dictionary<string, string> dic, bool isFinal)
+        public void dynamicDisplaySubtitlesForSpeech(Dictionary<string, string> dic, bool isPartial)
         {
-            displayBilingualSubtitles(dic, isFinal);
+            displayBilingualSubtitles(dic, isPartial);
         }
 
         /// <summary>
         /// Conversation lines "name: content", from dictionaries with name, transMsg and content.
         /// </summary>
-        public void dynamicDisplaySubtitles(string username, List<Dictionary<string, string>> transMsgLs, bool isFinal)
+        public void dynamicDisplaySubtitles(string username, List<Dictionary<string, string>> transMsgLs, bool isPartial)
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 foreach (var msg in transMsgLs)
                 {
-                    lsNamedStackPanel[0].show(msg["name"], msg["name"] + ": " + msg["content"], isFinal);
+                    lsNamedStackPanel[0].show(msg["name"], msg["name"] + ": " + msg["content"], isPartial);
                 }
             }));
         }
