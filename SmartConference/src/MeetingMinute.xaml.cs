@@ -154,7 +154,7 @@ namespace SmartConference
             string result = minuteeText.Text;
             if (result != "")
             {
-                Clipboard.SetText(result.ToString());
+                Clipboard.SetText(result);
                 System.Windows.MessageBox.Show("Copy Successfully");
             }
         }

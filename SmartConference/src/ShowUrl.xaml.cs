@@ -37,9 +37,7 @@ namespace SmartConference
         {
 
             //填入网址
-            string userAreaUrl = qrCodeUrl;
-            
-            PayloadGenerator.Url generator = new PayloadGenerator.Url(userAreaUrl);
+            PayloadGenerator.Url generator = new PayloadGenerator.Url(qrCodeUrl);
 
             string payload = generator.ToString();
 
@@ -51,7 +49,7 @@ namespace SmartConference
             // fit.
             byte[] qrCodeAsPngByteArr = qrCode.GetGraphic(20);
 
-             BitmapSource bitmapSource = (BitmapSource)new PngBitmapDecoder(new System.IO.MemoryStream(qrCodeAsPngByteArr), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
+             BitmapSource bitmapSource = new PngBitmapDecoder(new System.IO.MemoryStream(qrCodeAsPngByteArr), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames[0];
 
 
             this.qrCodeImg.Source = bitmapSource; // 将二维码图片显示在界面上
@@ -84,7 +82,7 @@ namespace SmartConference
             string result = this.pcUrl.Text;
             if (result != "")
             {
-                Clipboard.SetText(result.ToString());
+                Clipboard.SetText(result);
                 System.Windows.MessageBox.Show("Copy Successfully");
             }
         }

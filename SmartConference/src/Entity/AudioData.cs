@@ -29,11 +29,6 @@ namespace SmartConference.Entity
 
         public AudioData()
         {
-            this.category = category;
-            this.command = command;
-            this.conversationId = conversationId;
-            this.srcLanguage = srcLanguage;
-            this.dept = dept;
         }
     }
 }

@@ -16,7 +16,6 @@ namespace SmartConference.Entity
             langList.Add(new ComboBoxItem { IsCheched = false, Text = "English", Value = "en-US" });
             this.langList = langList;
             this.langDic = new Dictionary<string, object>();
-            this.langDic = langDic;
         }
 
         /// <summary>
@@ -37,7 +36,6 @@ namespace SmartConference.Entity
                 this.langDic.Add(langName, langCode);
             }
             this.langList = langList;
-            this.langDic = langDic;
         }
 
         /// <summary>

@@ -403,21 +403,17 @@ namespace SmartConference.Service
 		private static string baiduTranslate(string text, String targetLang, string appid, string secretkey)
         {
 
-            String queryText = text;
             String fromLang = "auto";
-            String toLang = targetLang;
             // The salt is a random number in 0..99999 and goes into both the signature and the
             // query string.
             String salt = new System.Random().Next(100000).ToString();
-            String appId = appid;
-            String key = secretkey;
 
             // The signature is the MD5 hex of appid + query + salt + key in exactly that order;
             // the unencoded text is hashed while the URL carries the encoded text. Changing the
             // order breaks the signature.
-            string signCode = EncryptString(appId + queryText + salt + key);
+            string signCode = EncryptString(appid + text + salt + secretkey);
             //构建请求
-            string Url = "http://api.fanyi.baidu.com/api/trans/vip/translate?" + "q=" + HttpUtility.UrlEncode(queryText) + "&from=" + fromLang + "&to=" + toLang + "&appid=" + appId + "&salt=" + salt + "&sign=" + signCode;
+            string Url = "http://api.fanyi.baidu.com/api/trans/vip/translate?" + "q=" + HttpUtility.UrlEncode(text) + "&from=" + fromLang + "&to=" + targetLang + "&appid=" + appid + "&salt=" + salt + "&sign=" + signCode;
 
             HttpWebRequest WebRequest = (HttpWebRequest)System.Net.WebRequest.Create(Url);
 
@@ -484,10 +480,7 @@ namespace SmartConference.Service
         {
             try
             {
-                string description = string.Empty;
-                int iValue = 0;
-
-                if (InternetGetConnectedState(out iValue, 0))
+                if (InternetGetConnectedState(out int iValue, 0))
                 {
                     // Every branch, including a connected state with no flags set, returns true,
                     // so the result depends only on the return value of InternetGetConnectedState.
@@ -883,8 +876,7 @@ namespace SmartConference.Service
             var lsParta = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
             foreach (var part in lsParta)
             {
-                string[] parts = part.Split('|');
-                List<string> lsPart = parts.ToList();
+                string[] lsPart = part.Split('|');
                 var pLang = lsPart[1];
 
                 if (!lsToLangs.Contains(pLang))
@@ -906,8 +898,7 @@ namespace SmartConference.Service
             var lsParta = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
             foreach (var part in lsParta)
             {
-                string[] partArray = part.Split('|');
-                List<string> lsPart = partArray.ToList();
+                string[] lsPart = part.Split('|');
                 var pUsername = lsPart[0];
                 var pLang = lsPart[1];
 
@@ -932,7 +923,6 @@ namespace SmartConference.Service
                     if (filePath != null)
                     {
                         Dictionary<string, string> dic = new Dictionary<string, string>();
-                        dic = new Dictionary<string, string>();
                         linesing = File.ReadAllLines(filePath);
                         List<Dictionary<string, string>> transMsgLs = new List<Dictionary<string, string>>();
                         if (linesing != null && linesing.Length > 0)
@@ -1049,7 +1039,7 @@ namespace SmartConference.Service
             // Sorting is done with the default culture-sensitive string comparison. The new
             // Dictionary keeps insertion order in practice, but that order is not guaranteed by
             // the type.
-            var items = dic.Keys.ToList().OrderBy(key => key).ToList();
+            var items = dic.Keys.OrderBy(key => key).ToList();
             foreach (var item in items)
             {
                 sortedDictionary.Add(item, dic[item]);
