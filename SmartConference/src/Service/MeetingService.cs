@@ -873,8 +873,8 @@ namespace SmartConference.Service
         {
             // Each participants line is read as "username|language". A line without a '|' makes
             // lsPart[1] throw.
-            var lsParta = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
-            foreach (var part in lsParta)
+            var participants = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
+            foreach (var part in participants)
             {
                 string[] lsPart = part.Split('|');
                 var pLang = lsPart[1];
@@ -895,8 +895,8 @@ namespace SmartConference.Service
             // letters.
             mylang = mylang.Split('-')[0];
             //get participant and each participant language
-            var lsParta = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
-            foreach (var part in lsParta)
+            var participants = FileUtil.ReadOssFileByLines(convId + "_participants.txt");
+            foreach (var part in participants)
             {
                 string[] lsPart = part.Split('|');
                 var pUsername = lsPart[0];
