@@ -701,8 +701,8 @@ namespace SmartConference.Service
 
                 // The timer runs on the dispatcher of the calling thread, so it must be started
                 // from the UI thread for Tick to fire; a second after each poll of every
-                // participant's files, which runs on the thread pool, it polls again, and it is
-                // never stopped here.
+                // participant's files, which runs on the thread pool, it polls again; nothing stops
+                // it when the conversation ends.
                 DispatcherTimer timer = new DispatcherTimer(DispatcherPriority.Render, Dispatcher.CurrentDispatcher);
                 // 设置运行间隔为1秒
                 timer.Interval = TimeSpan.FromSeconds(1);
@@ -841,7 +841,7 @@ namespace SmartConference.Service
                                     }
                                     MeetingService.subtitle.showConnectLabel();
                                     excuteflag = false;
-                                    // the stopped recognizer is released once a new one has taken its place
+                                    // the stopped recognizer is released once its stop has finished
                                     stopping.ContinueWith(t => completionSource.TrySetResult(true));
                                 }
                                 else
